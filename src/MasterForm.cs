@@ -842,9 +842,7 @@ namespace Viewer
 
 			public void onClick(object sender, EventArgs e)
 			{
-				// Unlike buildMenu, the attribute lookup here ignores inherited attributes, so an
-				// override that relies on an inherited ActionAttribute gives null here.
-				ActionAttribute a = (ActionAttribute)(Attribute.GetCustomAttribute(method, typeof(ActionAttribute), false));
+				ActionAttribute a = (ActionAttribute)(Attribute.GetCustomAttribute(method, typeof(ActionAttribute), true));
 				if (a.QueryUser)
 				{
 					DialogResult d = ConfirmDialog.Show("Really execute " + a.ActionName +
@@ -1017,6 +1015,8 @@ namespace Viewer
 
 			if (doit)
 				EditContext.History.Execute(new labelEditAction(cn, e.Label) );
+			else
+				e.Node.Text = cn.DisplayName;
 
 			contentTree.LabelEdit = false;
 		}

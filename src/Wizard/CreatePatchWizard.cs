@@ -495,7 +495,7 @@ namespace Viewer.Wizard
 
 		private void BT_Output_Click(object sender, System.EventArgs e)
 		{
-			string file = saveFile("Select output file...","msi","Microsoft Installer Patches (*.msp)|*.msp",TB_OutputFile.Text);
+			string file = saveFile("Select output file...","msp","Microsoft Installer Patches (*.msp)|*.msp",TB_OutputFile.Text);
 			if(file != null) 
 				TB_OutputFile.Text = file;
 		}
