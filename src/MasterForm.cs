@@ -669,7 +669,8 @@ namespace Viewer
 						this.miLoadAll_Click(sender, e);
 						break;
 					case DialogResult.Abort:
-						this.Close();
+						// Closed once Load has returned: Mono fails on a form closed while it loads.
+						this.BeginInvoke(new MethodInvoker(this.Close));
 						break;
 				}
 			}
