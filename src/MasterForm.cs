@@ -960,6 +960,8 @@ namespace Viewer
 					lastDispMenu = dma.Text;
 				}
 			}
+			// Detached first: Mono lays out the items of a main menu again only when it is attached anew.
+			this.Menu = null;
 			this.Menu = mainMenu;
 			tempMenu.Dispose();
 			#endregion Rebuild menu
