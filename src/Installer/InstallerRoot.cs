@@ -311,10 +311,12 @@ namespace Installer
 			string msi = Path.ChangeExtension(fileName, ".msi");
 			try
 			{
+				// An older package must not stand for a build that fails.
+				if (!toXml)
+					File.Delete(msi);
 				writeWxs(wxs);
 				if (!toXml)
 				{
-					File.Delete(msi);
 					ProcessStartInfo psi = new ProcessStartInfo("wixl", "-o \"" + msi + "\" \"" + wxs + "\"");
 					psi.UseShellExecute = false;
 					psi.CreateNoWindow = true;
