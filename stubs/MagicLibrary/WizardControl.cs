@@ -39,6 +39,8 @@ namespace Crownwood.Magic.Controls
 
 		public WizardControl()
 		{
+			// Sized and laid out before the buttons anchor to the right edge.
+			Size = new Size(450, 300);
 			Panel header = new Panel();
 			header.BackColor = Color.White;
 			header.Dock = DockStyle.Top;
@@ -55,15 +57,15 @@ namespace Crownwood.Magic.Controls
 			for (int i = 0; i < all.Length; i++)
 			{
 				all[i].Text = texts[i];
-				all[i].Bounds = new Rectangle(110 + i * 84, 8, 80, 24);
+				all[i].Bounds = new Rectangle(106 + i * 84, 8, 80, 24);
 				all[i].Anchor = AnchorStyles.Top | AnchorStyles.Right;
 				all[i].Click += new EventHandler(button_Click);
 			}
-			buttons.Controls.AddRange(all);
 			pageArea.Dock = DockStyle.Fill;
 			Controls.Add(pageArea);
 			Controls.Add(header);
 			Controls.Add(buttons);
+			buttons.Controls.AddRange(all);
 		}
 
 		public WizardPageCollection WizardPages
