@@ -38,11 +38,6 @@ namespace Viewer.Data
 			List.Remove(node);
 		}
 
-		public bool Contains(ContentNode node)
-		{
-			return List.Contains(node);
-		}
-
 		protected override void OnInsertComplete(int index, object value)
 		{
 			if (owner != null)
