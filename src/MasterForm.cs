@@ -603,7 +603,7 @@ namespace Viewer
 			contentTree.EndUpdate();
 			if (editorPanel.HasChildren)
 			{
-				foreach (Control c in editorPanel.Controls)
+				foreach (Control c in new ArrayList(editorPanel.Controls))
 					c.Dispose();
 				editorPanel.Controls.Clear();
 			}
@@ -726,7 +726,7 @@ namespace Viewer
 			{
 				// make sure that MasterForms.selectForEdit is called with null.
 				// also a good policy for deleting controls...
-				foreach (Control ctrl in editorPanel.Controls)
+				foreach (Control ctrl in new ArrayList(editorPanel.Controls))
 				{
 					if (ctrl != null)
 						ctrl.Dispose();
@@ -753,7 +753,7 @@ namespace Viewer
 			// release its selection before the panel goes away.
 			if (editorPanel.HasChildren)
 			{
-				foreach (Control ctrl in editorPanel.Controls)
+				foreach (Control ctrl in new ArrayList(editorPanel.Controls))
 				{
 					if (ctrl != null)
 						ctrl.Dispose();

@@ -27,6 +27,8 @@ namespace Viewer.Wizard {
 		private string logfilename = null;
 		private long logfilelength = 0;
 	    private int dots = 0;
+		private string pendingText = "";
+		private bool compileDone = false;
 		private System.Windows.Forms.ListBox LB_MessageLog;
     
 		public CompilePatch() {
@@ -106,9 +108,6 @@ namespace Viewer.Wizard {
 				} catch (PatchException pe) {
 					message = "Error while creating patch:\n" + pe.Message;
 				}
-				// The log file is deleted only after Compile has returned or thrown a
-				// PatchException.
-				System.IO.File.Delete(logfilename);
 				appendMessage("\n");
 				appendMessage(message);
 			}
@@ -116,9 +115,14 @@ namespace Viewer.Wizard {
 				// Cancel aborts this thread; the patcher is aborted too, but only if it was
 				// already constructed.
 				if (patcher != null) patcher.Abort();
+			} catch (Exception ex) {
+				appendMessage("\nError while creating patch:\n" + ex.Message);
 			} finally {
-				// Whatever the outcome, the button then just closes the dialog.
-				BTClose.Text = "Close";
+				// Whatever the outcome, the log file goes; the timer then turns the button into Close.
+				if (logfilename != null) System.IO.File.Delete(logfilename);
+				lock(this) {
+					compileDone = true;
+				}
 			}
     }
 
@@ -199,10 +203,15 @@ namespace Viewer.Wizard {
 
 		/// <summary>
 		/// Appends text to the last list line and starts a new line at each "\n", so "a\nb" extends
-		/// the last line with "a" and adds a line "b".
+		/// the last line with "a" and adds a line "b". The worker thread's text waits for the
+		/// timer, which shows it on the dialog's own thread.
 		/// </summary>
 		private void appendMessage(string str) {
 			lock(this) {
+				if (Thread.CurrentThread == compileThread) {
+					pendingText += str;
+					return;
+				}
 				int i = 0;
 				bool last = false;
 				do {
@@ -231,6 +240,15 @@ namespace Viewer.Wizard {
 		}
 
 		private void timer1_Tick(object sender, System.EventArgs e) {
+			string text;
+			bool done;
+			lock(this) {
+				done = compileDone;
+				text = pendingText;
+				pendingText = "";
+			}
+			appendMessage(text);
+			if (done) BTClose.Text = "Close";
 			if (logfilename != null && logfilename != "" && File.Exists(logfilename)) {
 				FileInfo fi = new FileInfo(logfilename);
 				if (logfilelength != fi.Length) {

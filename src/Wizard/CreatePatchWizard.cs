@@ -357,6 +357,7 @@ namespace Viewer.Wizard
 			// The compile dialog is modal, so the wizard stays open behind it until compiling
 			// ends.
 			w.ShowDialog();
+			w.Dispose();
 		}
 
 
@@ -458,9 +459,9 @@ namespace Viewer.Wizard
 				bool found = false;
 				foreach(string s in LB_Targets.Items) 
 				{
-					// Both sides go through GetFullPath, so two spellings of the same path resolve
-					// to one entry and the file is not listed twice.
-					if(Path.GetFullPath(s) == Path.GetFullPath(file)) 
+					// Both sides go through GetFullPath and compare without case, so two spellings of
+					// the same path resolve to one entry and the file is not listed twice.
+					if(String.Compare(Path.GetFullPath(s), Path.GetFullPath(file), true) == 0) 
 					{
 						found = true;
 						break;
