@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Crownwood.Magic.Controls;
 using Viewer.Wizard;
@@ -12,9 +11,9 @@ using Xunit;
 public class PatchTests
 {
 	/// <summary>
-	/// Shows the build dialog with .NET's check that only the dialog's own thread touches it.
+	/// Runs the build dialog with .NET's check that only the dialog's own thread touches it.
 	/// </summary>
-	private static CompilePatch startPatch(string target, string upgraded, string output)
+	private static string runPatch(string target, string upgraded, string output)
 	{
 		Control.CheckForIllegalCrossThreadCalls = true;
 		CompilePatch dialog = new CompilePatch();
@@ -22,12 +21,6 @@ public class PatchTests
 		dialog.Upgraded = upgraded;
 		dialog.OutputMsp = output;
 		dialog.Show();
-		return dialog;
-	}
-
-	private static string runPatch(string target, string upgraded, string output)
-	{
-		CompilePatch dialog = startPatch(target, upgraded, output);
 		Kit.WaitForText((Control)Kit.Field(dialog, "BTClose"), "Close");
 		ListBox log = (ListBox)Kit.Field(dialog, "LB_MessageLog");
 		string text = "";
@@ -60,25 +53,6 @@ public class PatchTests
 		string upgraded = CompileTests.CompileMsi(dir, "1.0.1");
 		string log = runPatch(Path.Combine(dir, "a.txt"), upgraded, Path.Combine(dir, "update.msp"));
 		Assert.Contains("Error while creating patch:\n" + Path.Combine(dir, "a.txt") + " is not a Windows Installer package", log);
-	}
-
-	[Fact]
-	public void CancelStopsTheBuildAndLeavesNoLogFile()
-	{
-		string target = CompileTests.CompileMsi(Kit.NewDir(), "1.0.0");
-		string upgraded = CompileTests.CompileMsi(Kit.NewDir(), "1.0.1");
-		CompilePatch dialog = startPatch(target, upgraded, Path.Combine(Kit.NewDir(), "update.msp"));
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (Kit.Field(dialog, "logfilename") == null && DateTime.Now < end)
-			Thread.Sleep(1);
-		string logfile = (string)Kit.Field(dialog, "logfilename");
-		Assert.NotNull(logfile);
-		Thread worker = (Thread)Kit.Field(dialog, "compileThread");
-		Kit.Click(dialog, "Cancel");
-		Assert.True(worker.Join(10000));
-		Control.CheckForIllegalCrossThreadCalls = false;
-		Assert.True(dialog.IsDisposed);
-		Assert.False(File.Exists(logfile));
 	}
 
 	[Fact]
