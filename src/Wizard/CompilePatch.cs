@@ -28,7 +28,6 @@ namespace Viewer.Wizard {
 		private long logfilelength = 0;
 	    private int dots = 0;
 		private string pendingText = "";
-		private bool compileDone = false;
 		private System.Windows.Forms.ListBox LB_MessageLog;
     
 		public CompilePatch() {
@@ -118,11 +117,9 @@ namespace Viewer.Wizard {
 			} catch (Exception ex) {
 				appendMessage("\nError while creating patch:\n" + ex.Message);
 			} finally {
-				// Whatever the outcome, the log file goes; the timer then turns the button into Close.
+				// Whatever the outcome, the log file goes; once this thread has ended, the timer
+				// turns the button into Close.
 				if (logfilename != null) System.IO.File.Delete(logfilename);
-				lock(this) {
-					compileDone = true;
-				}
 			}
     }
 
@@ -240,10 +237,10 @@ namespace Viewer.Wizard {
 		}
 
 		private void timer1_Tick(object sender, System.EventArgs e) {
+			// Read before the text: an ended thread has left all of its text.
+			bool done = compileThread != null && !compileThread.IsAlive;
 			string text;
-			bool done;
 			lock(this) {
-				done = compileDone;
 				text = pendingText;
 				pendingText = "";
 			}
