@@ -33,7 +33,7 @@ namespace Viewer
 		private System.Windows.Forms.MenuItem miSaveAll;
 		private System.Windows.Forms.FolderBrowserDialog browseFolder;
 		private System.Windows.Forms.ToolTip myToolTip;
-		private System.Windows.Forms.MenuItem miLoadAll;
+		private System.Windows.Forms.MenuItem miOpen;
 		private System.Windows.Forms.ImageList imageList1;
 		private System.Windows.Forms.MainMenu dummyMenu;
 		private System.Windows.Forms.MenuItem menuItem2;
@@ -130,7 +130,7 @@ namespace Viewer
 			this.miNew = new System.Windows.Forms.MenuItem();
 			this.miNewWizard = new System.Windows.Forms.MenuItem();
 			this.menuItem20 = new System.Windows.Forms.MenuItem();
-			this.miLoadAll = new System.Windows.Forms.MenuItem();
+			this.miOpen = new System.Windows.Forms.MenuItem();
 			this.miSaveAll = new System.Windows.Forms.MenuItem();
 			this.miSaveAs = new System.Windows.Forms.MenuItem();
 			this.menuItem18 = new System.Windows.Forms.MenuItem();
@@ -244,7 +244,7 @@ namespace Viewer
 																					  this.miNew,
 																					  this.miNewWizard,
 																					  this.menuItem20,
-																					  this.miLoadAll,
+																					  this.miOpen,
 																					  this.miSaveAll,
 																					  this.miSaveAs,
 																					  this.menuItem18,
@@ -298,11 +298,11 @@ namespace Viewer
 			this.menuItem20.Index = 5;
 			this.menuItem20.Text = "-";
 			// 
-			// miLoadAll
+			// miOpen
 			// 
-			this.miLoadAll.Index = 6;
-			this.miLoadAll.Text = "&Open";
-			this.miLoadAll.Click += new System.EventHandler(this.miLoadAll_Click);
+			this.miOpen.Index = 6;
+			this.miOpen.Text = "&Open";
+			this.miOpen.Click += new System.EventHandler(this.miOpen_Click);
 			// 
 			// miSaveAll
 			// 
@@ -666,7 +666,7 @@ namespace Viewer
 						break;
 					case DialogResult.No:
 						newInstaller(false);
-						this.miLoadAll_Click(sender, e);
+						this.miOpen_Click(sender, e);
 						break;
 					case DialogResult.Abort:
 						// Closed once Load has returned: Mono fails on a form closed while it loads.
@@ -1224,7 +1224,7 @@ namespace Viewer
 			}
 		}
 
-		private void miLoadAll_Click(object sender, System.EventArgs e)
+		private void miOpen_Click(object sender, System.EventArgs e)
 		{
 			InstallerRoot ir = (InstallerRoot)rootNode;
 
